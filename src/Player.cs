@@ -3,7 +3,7 @@ using Godot;
 public partial class Player : CharacterBody2D
 {
 	[Export]
-	public const float Speed = 50f;
+	public float Speed = 50f;
 
 	[Signal]
 	public delegate void KilledEventHandler();
