@@ -57,9 +57,8 @@ public partial class Flashlight : Node
 		// Circle
 
 		var dis = Camera.FlashlightPosition.DistanceTo(Player.Position);
-		// The radius is 8 at a distance of 16 or less, 20 at 64, and at most 28 from 96 on, since
-		// the clamped 80 is divided by 96.
-		FlashlightRadius = Mathf.Lerp(8.0f, 32.0f, Mathf.Clamp(dis - 16.0f, 0.0f, 80.0f) / 96.0f);
+		// The radius is 8 at a distance of 16 or less, 20 at 56, and 32 from 96 on.
+		FlashlightRadius = Mathf.Lerp(8.0f, 32.0f, Mathf.Clamp(dis - 16.0f, 0.0f, 80.0f) / 80.0f);
 		var circlePosition = flashlightLocalPosition + Constants.HalfScreenSize;
 		var targetScale = FlashlightRadius / 32.0f;
 		Circle.Position = circlePosition;

@@ -274,6 +274,8 @@ namespace Godot
 				AnimatedSprite2D sprite => $" {sprite.Animation}:{sprite.Frame}" + (sprite.FlipH ? " flipped" : ""),
 				Label label => $" \"{label.Text.Replace("\n", "\\n")}\"",
 				AudioStreamPlayer { Playing: true } or AudioStreamPlayer2D { Playing: true } => " sounding",
+				CollisionShape2D { Disabled: true } or CollisionPolygon2D { Disabled: true } => " off",
+				PointLight2D light => $" texture {light.Texture?.GetType().Name}",
 				_ => "",
 			};
 			if (node is CanvasItem canvasItem && !canvasItem.Modulate.Equals(new Color(1, 1, 1)))
