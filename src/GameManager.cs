@@ -55,14 +55,14 @@ public partial class GameManager : Node
 			IsPlaying = true;
 			// The path is relative to this node, so GetNode in StartGame resolves it from here.
 			_gameInfo = new(GetPathTo(FirstZone.PlayerSpawnPoint));
+			// Taken only here, so elapsed time counts every attempt since the stats restarted.
+			_gameInfo.GameStart = Time.GetTicksMsec();
 		}
 		StartGame();
     }
 
 	public void StartGame()
 	{
-		// This is overwritten on every start, so elapsed time counts from the latest StartGame.
-		_gameInfo.GameStart = Time.GetTicksMsec();
 		Player.GlobalPosition = GetNode<Node2D>(_gameInfo.Checkpoint).GlobalPosition;
 	}
 

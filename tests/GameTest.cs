@@ -21,4 +21,14 @@ public abstract class GameTest
 	protected T Get<T>(string path) where T : class => Game.Tree.CurrentScene.GetNode<T>(path);
 
 	protected Player Player => Get<Player>("Player");
+
+	/// <summary>Counts the emissions of a signal that has no arguments.</summary>
+	protected sealed class SignalCount : Node
+	{
+		public int Count;
+
+		public SignalCount(GodotObject from, string signal) => from.Connect(signal, new Callable(this, nameof(Emitted)));
+
+		private void Emitted() => Count++;
+	}
 }

@@ -63,18 +63,18 @@ public class PlayerAndLightTests : GameTest
 	public void TheLightGoesOffBelowTenAndEnergyOutComesOnce()
 	{
 		StartMain();
+		var energyOut = new SignalCount(Get<Flashlight>("Flashlight"), "EnergyOut");
 		Play("wait 60", "flashlight_charge", "wait 178");
 		Assert.False(LightCircle.Disabled);
 		Play("wait 2");
 		Assert.True(LightCircle.Disabled);
 		Assert.True(Get<CollisionShape2D>("GameCamera/LightArea/CollisionPlayerCircle").Disabled);
 		Assert.True(Get<CollisionPolygon2D>("GameCamera/LightArea/CollisionPolygon").Disabled);
-		Assert.False(Hint.Visible);
+		Assert.Equal(0, energyOut.Count);
 		Play("wait 31");
-		Assert.True(Hint.Visible);
-		Hint.Visible = false;
+		Assert.Equal(1, energyOut.Count);
 		Play("wait 60");
-		Assert.False(Hint.Visible);
+		Assert.Equal(1, energyOut.Count);
 	}
 
 	[Fact]
