@@ -118,6 +118,8 @@ public static class Scenes
 		Connect(hitbox, "area_entered", wretched, "_OnLightEntered");
 
 		var claw = Add<Claw>(level, "Claw", 440, -64);
+		// A layer of its own, so that the claw passing its trigger doesn't enable it again.
+		claw.CollisionLayer = 2;
 		Sprite(claw, "AnimatedSprite2D", true, "default", "prepare", "attack");
 		var clawReach = Add<Area2D>(claw, "Reach");
 		Circle(clawReach, "CollisionShape2D", 16);

@@ -48,10 +48,10 @@ public partial class Boss : CharacterBody2D
                 break;
         }
 
-        // Nothing shown sets Killed, so this emits on every physics frame while hp is at or below
-        // zero.
+        // Setting Killed makes this emit only once.
         if (_state != State.Killed && _currentHp <= 0)
         {
+            _state = State.Killed;
             EmitSignal(SignalName.Killed);
         }
     }

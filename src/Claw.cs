@@ -87,8 +87,10 @@ public partial class Claw : CharacterBody2D
 
     private void _OnExited(Node2D body)
     {
-        // Any body leaving clears the flag, not only the player.
-        _isPlayerNearBy = false;
+        if (body is Player)
+        {
+            _isPlayerNearBy = false;
+        }
     }
 
     public void Enable(Node2D body)

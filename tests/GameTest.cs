@@ -22,6 +22,13 @@ public abstract class GameTest
 
 	protected Player Player => Get<Player>("Player");
 
+	/// <summary>Moves the mouse over a point of the world.</summary>
+	protected void AimAt(Vector2 world)
+	{
+		var screen = world - Get<GameCamera>("GameCamera").Position + Constants.HalfScreenSize;
+		Play(System.FormattableString.Invariant($"mouse {screen.X} {screen.Y}"));
+	}
+
 	/// <summary>Counts the emissions of a signal that has no arguments.</summary>
 	protected sealed class SignalCount : Node
 	{
