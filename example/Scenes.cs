@@ -74,12 +74,10 @@ public static class Scenes
 
 		var armor = Add<LivingArmor>(level, "Armor", 24, -48);
 		Sprite(armor, "AnimatedSprite2D", true, "down_walk", "side_walk", "up_walk");
-		var sight = Add<Area2D>(armor, "Sight");
-		Circle(sight, "CollisionShape2D", 80);
+		var sight = CircleArea(armor, "Sight", 80);
 		Connect(sight, "body_entered", armor, "_OnBodyEntered");
 		Connect(sight, "body_exited", armor, "_OnBodyExited");
-		var armorReach = Add<Area2D>(armor, "Reach");
-		Circle(armorReach, "CollisionShape2D", 12);
+		var armorReach = CircleArea(armor, "Reach", 12);
 		Connect(armorReach, "body_entered", armor, "_OnPlayerCollision");
 		Connect(armorReach, "body_exited", armor, "_OnPlayerCollisionExited");
 		Connect(armorReach, "area_entered", armor, "_OnLightEntered");
@@ -87,8 +85,7 @@ public static class Scenes
 
 		var boss = Add<Boss>(level, "Boss", 24, -112);
 		Sprite(boss, "AnimatedSprite2D", true, "default", "injured");
-		var hitArea = Add<Area2D>(boss, "HitArea");
-		Circle(hitArea, "CollisionShape2D", 16);
+		var hitArea = CircleArea(boss, "HitArea", 16);
 		Connect(hitArea, "body_entered", boss, "_OnAttack");
 		Connect(boss, "Killed", level, "BossDied");
 		Connect(level, "BossKilled", manager, "EndGame");
@@ -112,8 +109,7 @@ public static class Scenes
 		var wretched = Add<Wretched>(level, "Wretched", 400, 0);
 		wretched.Facing = Wretched.SideFace.Left;
 		Sprite(wretched, "AnimatedSprite2D", true, "NonActivatedSide", "NonActivatedUp", "NonActivatedDown", "ActivatedSide", "ActivatedUp", "ActivatedDown");
-		var hitbox = Add<Area2D>(wretched, "Hitbox");
-		Circle(hitbox, "CollisionShape2D", 8);
+		var hitbox = CircleArea(wretched, "Hitbox", 8);
 		Connect(hitbox, "body_entered", wretched, "_OnPlayerCollision");
 		Connect(hitbox, "area_entered", wretched, "_OnLightEntered");
 
@@ -121,23 +117,19 @@ public static class Scenes
 		// A layer of its own, so that the claw passing its trigger doesn't enable it again.
 		claw.CollisionLayer = 2;
 		Sprite(claw, "AnimatedSprite2D", true, "default", "prepare", "attack");
-		var clawReach = Add<Area2D>(claw, "Reach");
-		Circle(clawReach, "CollisionShape2D", 16);
+		var clawReach = CircleArea(claw, "Reach", 16);
 		Connect(clawReach, "body_entered", claw, "_OnEntered");
 		Connect(clawReach, "body_exited", claw, "_OnExited");
-		var clawTrigger = Add<Area2D>(level, "ClawTrigger", 380, -64);
-		Circle(clawTrigger, "CollisionShape2D", 16);
+		var clawTrigger = CircleArea(level, "ClawTrigger", 16, 380, -64);
 		Connect(clawTrigger, "body_entered", claw, "Enable");
 
 		var watcher = Add<Watcher>(level, "Watcher", 400, 80);
 		Connect(Sprite(watcher, "AnimatedSprite2D", false, "default"), "animation_finished", watcher, "AnimationEnded");
 		Add<Sprite2D>(watcher, "Sprite2D");
 		Add<AudioStreamPlayer2D>(watcher, "SighPlayer2D");
-		var activationArea = Add<Area2D>(watcher, "ActivationArea");
-		Circle(activationArea, "CollisionShape2D", 64);
+		var activationArea = CircleArea(watcher, "ActivationArea", 64);
 		Connect(activationArea, "body_entered", watcher, "PlayerActivated");
-		var eye = Add<Area2D>(watcher, "Eye");
-		Circle(eye, "CollisionShape2D", 8);
+		var eye = CircleArea(watcher, "Eye", 8);
 		Connect(eye, "body_entered", watcher, "PlayerEntered");
 		Connect(eye, "body_exited", watcher, "PlayerLeft");
 		Connect(eye, "area_entered", watcher, "LightEntered");
@@ -208,6 +200,14 @@ public static class Scenes
 		}
 		sprite.Animation = animations[0];
 		return sprite;
+	}
+
+	/// <summary>An area with one circle shape.</summary>
+	private static Area2D CircleArea(Node parent, string name, float radius, float x = 0, float y = 0)
+	{
+		var area = Add<Area2D>(parent, name, x, y);
+		Circle(area, "CollisionShape2D", radius);
+		return area;
 	}
 
 	private static CollisionShape2D Circle(Node parent, string name, float radius)

@@ -31,19 +31,26 @@ public class PlayerAndLightTests : GameTest
 	}
 
 	[Fact]
-	public void ACrankLightsTheFlashlightWhichDrainsAndRunsOut()
+	public void ACrankLightsTheFlashlightWhichDrainsAndGoesOutOnce()
 	{
 		StartMain();
+		var energyOut = new SignalCount(Get<Flashlight>("Flashlight"), "EnergyOut");
 		Play("wait 60", "flashlight_charge");
 		Assert.Equal(0.4f - 1 / 600f, Brightness, 0.001);
 		Assert.True(Get<AudioStreamPlayer>("Flashlight/CrankSound").Playing);
+		Play("wait 178");
 		Assert.False(LightCircle.Disabled);
-		Play("wait 180");
-		Assert.False(Hint.Visible);
-		Play("wait 60");
-		Assert.True(Hint.Visible);
+		Play("wait 2");
 		Assert.True(LightCircle.Disabled);
+		Assert.True(Get<CollisionShape2D>("GameCamera/LightArea/CollisionPlayerCircle").Disabled);
+		Assert.True(Get<CollisionPolygon2D>("GameCamera/LightArea/CollisionPolygon").Disabled);
+		Assert.Equal(0, energyOut.Count);
+		Assert.False(Hint.Visible);
+		Play("wait 31");
+		Assert.Equal(1, energyOut.Count);
+		Assert.True(Hint.Visible);
 		Play("wait 60", "flashlight_charge");
+		Assert.Equal(1, energyOut.Count);
 		Assert.False(Hint.Visible);
 	}
 
@@ -57,24 +64,6 @@ public class PlayerAndLightTests : GameTest
 		Assert.Equal(0.4f - 32 / 600f, Brightness, 0.001);
 		Play("wait 29", "flashlight_charge");
 		Assert.Equal(0.8f - 62 / 600f, Brightness, 0.001);
-	}
-
-	[Fact]
-	public void TheLightGoesOffBelowTenAndEnergyOutComesOnce()
-	{
-		StartMain();
-		var energyOut = new SignalCount(Get<Flashlight>("Flashlight"), "EnergyOut");
-		Play("wait 60", "flashlight_charge", "wait 178");
-		Assert.False(LightCircle.Disabled);
-		Play("wait 2");
-		Assert.True(LightCircle.Disabled);
-		Assert.True(Get<CollisionShape2D>("GameCamera/LightArea/CollisionPlayerCircle").Disabled);
-		Assert.True(Get<CollisionPolygon2D>("GameCamera/LightArea/CollisionPolygon").Disabled);
-		Assert.Equal(0, energyOut.Count);
-		Play("wait 31");
-		Assert.Equal(1, energyOut.Count);
-		Play("wait 60");
-		Assert.Equal(1, energyOut.Count);
 	}
 
 	[Fact]

@@ -103,7 +103,7 @@ public class PuzzleAndDeathTests : GameTest
 	}
 
 	[Fact]
-	public void ADeathShowsTheDeathScreenThenReloadsAtTheCheckpoint()
+	public void ADeathShowsTheDeathScreenThenReloadsAtTheCheckpointUntilTheMenuResetsIt()
 	{
 		StartMain();
 		Play("character_left 68");
@@ -118,17 +118,8 @@ public class PuzzleAndDeathTests : GameTest
 		Assert.NotNull(frozen.Texture);
 		Play("wait 121");
 		Assert.Equal(new Vector2(320, 0), Player.Position);
-		Assert.Equal(1, Get<GameManager>("GameManager").GetAttempts());
-	}
-
-	[Fact]
-	public void TheCheckpointAttemptsAndTimeOutliveAReloadButNotTheMenu()
-	{
-		StartMain();
-		Play("character_left 68");
-		Player.Kill(Get<Claw>("Claw"));
-		Play("wait 121");
 		var manager = Get<GameManager>("GameManager");
+		Assert.Equal(1, manager.GetAttempts());
 		manager.EndGame();
 		Assert.InRange(TimeSpan.Parse(manager.GetFormattedTimeElapsed()), TimeSpan.FromSeconds(3), TimeSpan.FromSeconds(4));
 		Game.Tree.ChangeSceneToFile(Scenes.MenuPath);

@@ -274,8 +274,6 @@ namespace Godot
 
 		public void Start() => _timeLeft = WaitTime;
 
-		public void Stop() => _timeLeft = 0;
-
 		public bool IsStopped() => _timeLeft <= 0;
 
 		internal override void Advance(double delta)
