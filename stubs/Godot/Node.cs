@@ -254,7 +254,10 @@ namespace Godot
 			}
 		}
 
-		/// <summary>One line for each visible canvas item of the current scene.</summary>
+		/// <summary>
+		/// One line for each visible canvas item of the current scene, each animation player,
+		/// parallax background and sounding player.
+		/// </summary>
 		public IEnumerable<string> Render() => Render(CurrentScene);
 
 		private IEnumerable<string> Render(Node node)
