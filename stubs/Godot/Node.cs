@@ -195,17 +195,19 @@ namespace Godot
 
 		public void ReloadCurrentScene() => _nextPath = _path;
 
+		/// <summary>Frees and scene changes wait for the frame's end, so one walk of the tree serves it.</summary>
 		public void Frame()
 		{
+			var nodes = Root.SelfAndDescendants().ToList();
 			foreach (var inputEvent in Input.TakeEvents())
-				foreach (var node in Nodes())
+				foreach (var node in nodes)
 					node._Input(inputEvent);
-			foreach (var node in Nodes())
+			foreach (var node in nodes)
 				node._PhysicsProcess(PhysicsDelta);
-			Overlaps();
-			foreach (var node in Nodes().Where(node => node.IsProcessing()))
+			Overlaps(nodes);
+			foreach (var node in nodes.Where(node => node.IsProcessing()))
 				node._Process(PhysicsDelta);
-			foreach (var node in Nodes())
+			foreach (var node in nodes)
 				node.Advance(PhysicsDelta);
 			Time.Frames++;
 			foreach (var node in Freed)
@@ -225,18 +227,14 @@ namespace Godot
 			Root.AddChild(CurrentScene);
 		}
 
-		private List<Node> Nodes() => Root.SelfAndDescendants().ToList();
-
 		/// <summary>
 		/// Stands in for the physics server: each area sees the bodies whose origin lies in one of
 		/// its shapes, and the areas it meets, where its mask has their layer; what changed since
 		/// the last pass is signalled on the area.
 		/// </summary>
-		private void Overlaps()
+		private static void Overlaps(List<Node> nodes)
 		{
-			var nodes = Nodes();
-			var areas = nodes.OfType<Area2D>().ToList();
-			var seen = areas.ToDictionary(area => area, area => nodes.OfType<CollisionObject2D>()
+			var seen = nodes.OfType<Area2D>().ToDictionary(area => area, area => nodes.OfType<CollisionObject2D>()
 				.Where(other => (area.CollisionMask & other.CollisionLayer) != 0 && other switch
 				{
 					Area2D otherArea => otherArea != area && (area.Touches(otherArea) || otherArea.Touches(area)),
