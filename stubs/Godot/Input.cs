@@ -7,23 +7,23 @@ namespace Godot
 	public static class Input
 	{
 		private static readonly List<InputEvent> Queue = new();
-		private static readonly HashSet<string> Pressed = new();
-		private static readonly HashSet<string> JustPressed = new();
+		private static readonly HashSet<StringName> Pressed = new();
+		private static readonly HashSet<StringName> JustPressed = new();
 
 		/// <summary>Queues the event for the next frame's _Input; an action is held from now on.</summary>
 		public static void ParseInputEvent(InputEvent inputEvent)
 		{
 			Queue.Add(inputEvent);
 			if (inputEvent is InputEventAction { Pressed: true } press)
-				Pressed.Add(press.Action.ToString());
+				Pressed.Add(press.Action);
 			else if (inputEvent is InputEventAction release)
-				Pressed.Remove(release.Action.ToString());
+				Pressed.Remove(release.Action);
 		}
 
-		public static bool IsActionPressed(StringName action) => Pressed.Contains(action.ToString());
+		public static bool IsActionPressed(StringName action) => Pressed.Contains(action);
 
 		/// <summary>Pressed by an event of this frame.</summary>
-		public static bool IsActionJustPressed(StringName action) => JustPressed.Contains(action.ToString());
+		public static bool IsActionJustPressed(StringName action) => JustPressed.Contains(action);
 
 		public static Vector2 GetVector(StringName negativeX, StringName positiveX, StringName negativeY, StringName positiveY)
 		{
@@ -38,7 +38,7 @@ namespace Godot
 			var events = Queue.ToList();
 			Queue.Clear();
 			JustPressed.Clear();
-			JustPressed.UnionWith(events.OfType<InputEventAction>().Where(action => action.Pressed).Select(action => action.Action.ToString()));
+			JustPressed.UnionWith(events.OfType<InputEventAction>().Where(action => action.Pressed).Select(action => action.Action));
 			return events;
 		}
 	}

@@ -191,16 +191,16 @@ namespace Godot
 			public bool Loop = true;
 		}
 
-		private readonly Dictionary<string, Animation> _animations = new();
+		private readonly Dictionary<StringName, Animation> _animations = new();
 
-		public void AddAnimation(StringName anim) => _animations[anim.ToString()] = new Animation();
-		public void AddFrame(StringName anim, Texture2D texture) => _animations[anim.ToString()].Frames.Add(texture);
-		public void SetAnimationSpeed(StringName anim, double fps) => _animations[anim.ToString()].Speed = fps;
-		public double GetAnimationSpeed(StringName anim) => _animations[anim.ToString()].Speed;
-		public void SetAnimationLoop(StringName anim, bool loop) => _animations[anim.ToString()].Loop = loop;
-		public bool GetAnimationLoop(StringName anim) => _animations[anim.ToString()].Loop;
-		public int GetFrameCount(StringName anim) => _animations[anim.ToString()].Frames.Count;
-		public Texture2D GetFrameTexture(StringName anim, int idx) => _animations[anim.ToString()].Frames[idx];
+		public void AddAnimation(StringName anim) => _animations[anim] = new Animation();
+		public void AddFrame(StringName anim, Texture2D texture) => _animations[anim].Frames.Add(texture);
+		public void SetAnimationSpeed(StringName anim, double fps) => _animations[anim].Speed = fps;
+		public double GetAnimationSpeed(StringName anim) => _animations[anim].Speed;
+		public void SetAnimationLoop(StringName anim, bool loop) => _animations[anim].Loop = loop;
+		public bool GetAnimationLoop(StringName anim) => _animations[anim].Loop;
+		public int GetFrameCount(StringName anim) => _animations[anim].Frames.Count;
+		public Texture2D GetFrameTexture(StringName anim, int idx) => _animations[anim].Frames[idx];
 	}
 
 	/// <summary>
