@@ -32,10 +32,10 @@ public partial class GameCamera : Camera2D
 			velocity = new Vector2(velocityX, velocityY);
 		}
 
-		Position = (Position + velocity).Round();
+		Position += velocity;
 		// The aim point moves with the camera so it stays put on screen until the mouse moves
 		// again.
-		FlashlightPosition = (FlashlightPosition + velocity).Round();
+		FlashlightPosition += velocity;
 	}
 
 	public override void _Input(InputEvent @event)

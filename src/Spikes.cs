@@ -84,7 +84,7 @@ public partial class Spikes : Area2D
 				player.Kill(this);
 				break;
 			default:
-				return;
+				break;
 			}
 		}
 	}

@@ -102,12 +102,15 @@ public class PlayerAndLightTests : GameTest
 		var camera = Get<GameCamera>("GameCamera");
 		Play("mouse 128 96");
 		Assert.Equal(camera.Position, camera.FlashlightPosition);
-		Play("character_right 120", "character_down 60");
+		Play("character_right 120");
 		Assert.Equal(Player.Position.X - 20, camera.Position.X, 0.5);
+		Play("character_down 60");
 		Assert.Equal(Player.Position.Y - 15, camera.Position.Y, 0.5);
 		Assert.Equal(camera.Position, camera.FlashlightPosition);
-		Play("mouse 0 0");
-		Assert.Equal(camera.Position - Constants.HalfScreenSize, camera.FlashlightPosition);
+		Play("mouse 0 0", "wait 180");
+		Assert.InRange(Player.Position.X - camera.Position.X, 9.5, 10);
+		Assert.InRange(Player.Position.Y - camera.Position.Y, 4.5, 5);
+		Assert.Equal(0, (camera.FlashlightPosition - camera.Position + Constants.HalfScreenSize).Length(), 0.01);
 	}
 
 	[Fact]

@@ -75,6 +75,8 @@ public class PuzzleAndDeathTests : GameTest
 		Assert.Matches("^0+1+2+3+2+1+0{55,}1", SpikesFrames(150));
 		Assert.False(wretched.IsAlive);
 		Assert.Equal(new Vector2(24, -48), armor.Position);
+		Get<Boss>("Boss").Position = new Vector2(0, 64);
+		Play("wait 1");
 		Player.Position = new Vector2(0, 64);
 		Play("wait 2");
 		Assert.False(Player.Alive);
