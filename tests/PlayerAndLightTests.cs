@@ -107,7 +107,9 @@ public class PlayerAndLightTests : GameTest
 		Play("character_down 60");
 		Assert.Equal(Player.Position.Y - 15, camera.Position.Y, 0.5);
 		Assert.Equal(camera.Position, camera.FlashlightPosition);
-		Play("mouse 0 0", "wait 180");
+		Play("mouse 0 0");
+		Assert.Equal(camera.Position - Constants.HalfScreenSize, camera.FlashlightPosition);
+		Play("wait 180");
 		Assert.InRange(Player.Position.X - camera.Position.X, 9.5, 10);
 		Assert.InRange(Player.Position.Y - camera.Position.Y, 4.5, 5);
 		Assert.Equal(0, (camera.FlashlightPosition - camera.Position + Constants.HalfScreenSize).Length(), 0.01);
