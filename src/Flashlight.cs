@@ -15,7 +15,7 @@ public partial class Flashlight : Node
 	[Export] public Curve BrightnessCurve;
 	[Export] public AudioStreamPlayer CrankSoundPlayer;
 
-	private float FlashlightRadius = 32.0f;
+	private float FlashlightRadius = Constants.MaxFlashlightRadius;
 	private float FlashlightEnergy = 0.0f;
 	private float FlashlightChargeTimeout = 1.0f;
 	/// <summary>
@@ -58,9 +58,9 @@ public partial class Flashlight : Node
 
 		var dis = Camera.FlashlightPosition.DistanceTo(Player.Position);
 		// The radius is 8 at a distance of 16 or less, 20 at 56, and 32 from 96 on.
-		FlashlightRadius = Mathf.Lerp(8.0f, 32.0f, Mathf.Clamp(dis - 16.0f, 0.0f, 80.0f) / 80.0f);
+		FlashlightRadius = Mathf.Lerp(Constants.MinFlashlightRadius, Constants.MaxFlashlightRadius, Mathf.Clamp(dis - Constants.MinFlashlightDistance, 0.0f, 80.0f) / 80.0f);
 		var circlePosition = flashlightLocalPosition + Constants.HalfScreenSize;
-		var targetScale = FlashlightRadius / 32.0f;
+		var targetScale = FlashlightRadius / Constants.MaxFlashlightRadius;
 		Circle.Position = circlePosition;
 		Circle.Scale = new Vector2(targetScale, targetScale);
 		CollisionCircle.Position = circlePosition;
@@ -100,7 +100,7 @@ public partial class Flashlight : Node
 			FlashlightChargeTimeout = 1.0f;
 			// One crank per second adds 40; at a drain of 10 per second that lasts about 4
 			// seconds, capped at 100.
-			FlashlightEnergy += 40.0f;
+			FlashlightEnergy += Constants.FlashlightEnergyPerCharge;
 
 			var randomNumberGenerator = new RandomNumberGenerator();
 			CrankSoundPlayer.PitchScale = randomNumberGenerator.RandfRange(1.0f, 1.15f);
@@ -108,10 +108,10 @@ public partial class Flashlight : Node
 		}
 
 		// Update energy
-		FlashlightEnergy = Mathf.Clamp(FlashlightEnergy - (float)delta * 10.0f, 0.0f, 100.0f);
+		FlashlightEnergy = Mathf.Clamp(FlashlightEnergy - (float)delta * Constants.FlashlightDischargeModifier, 0.0f, Constants.MaxFlashlightEnergy);
 
 		// Brightness
-		FlashlightGroup.Modulate = new Color(BrightnessCurve.Sample(FlashlightEnergy / 100.0f), 1.0f, 1.0f, 1.0f);
+		FlashlightGroup.Modulate = new Color(BrightnessCurve.Sample(FlashlightEnergy / Constants.MaxFlashlightEnergy), 1.0f, 1.0f, 1.0f);
 
 		// 0s out the collider if there's low or no light
 		CollisionCircle.Disabled = CollisionPlayerCircle.Disabled = CollisionPolygon.Disabled = FlashlightEnergy < 10.0f;
