@@ -102,11 +102,11 @@ public partial class LivingArmor : CharacterBody2D
                 {
                     switch (n)
                     {
-                        case Wretched:
-                            (n as Wretched)?.Kill(this);
+                        case Wretched wretched:
+                            wretched.Kill(this);
                             break;
-                        case Player:
-                            (n as Player)?.Kill(this);
+                        case Player player:
+                            player.Kill(this);
                             break;
                     }
                 }
@@ -114,8 +114,8 @@ public partial class LivingArmor : CharacterBody2D
                 SearchTarget();
                 switch (_target)
                 {
-                    case Player:
-                        if (!(_target as Player).Alive)
+                    case Player player:
+                        if (!player.Alive)
                         {
                             // Dropping the dead body from sight stops SearchTarget from choosing
                             // it again.
@@ -124,8 +124,8 @@ public partial class LivingArmor : CharacterBody2D
                         }
 
                         break;
-                    case Wretched:
-                        if (!(_target as Wretched).IsAlive)
+                    case Wretched wretched:
+                        if (!wretched.IsAlive)
                         {
                             _bodiesInSight.Remove(_target);
                             _target = null;
@@ -177,13 +177,11 @@ public partial class LivingArmor : CharacterBody2D
 
         foreach (var node in _bodiesInSight)
         {
-            float distance;
-            var dif = node.Position - Position;
-            distance = dif.Length();
+            var distance = (node.Position - Position).Length();
             switch (node)
             {
                 case Boss:
-                    _target = node as Boss;
+                    _target = node;
                     break;
                 case Wretched:
                 {
@@ -193,15 +191,14 @@ public partial class LivingArmor : CharacterBody2D
                     // so an earlier Boss pick still blocks Wretched.
                     if (_target is Boss || (shortestDistance >= 0.0f && shortestDistance <= distance)) continue;
                     shortestDistance = distance;
-                    _target = node as Wretched;
+                    _target = node;
                 }
                     break;
                 case Player:
                 {
-                    var target = _target;
                     // The Player is chosen only when nothing of higher priority is held.
-                    if (target is not Wretched && target is not Boss)
-                        _target = node as Player;
+                    if (_target is not Wretched && _target is not Boss)
+                        _target = node;
                 }
                     break;
             }

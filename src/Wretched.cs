@@ -103,7 +103,7 @@ public partial class Wretched : CharacterBody2D
 
 				// Normalized so speed equals MovingSpeed at any distance: a player 30 px right and
 				// 40 px down gives (0.6, 0.8) * 32 = (19.2, 25.6).
-				var direction = (((Node2D)Player.Instance).Position - Position).Normalized();
+				var direction = (Player.Instance.Position - Position).Normalized();
 				Velocity = direction * MovingSpeed;
 
 				var animationName = "ActivatedSide";
