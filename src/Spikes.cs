@@ -25,7 +25,7 @@ public partial class Spikes : Area2D
 
 	private float _timeSinceState;
 
-	private readonly List<Node2D> _bodiesOnButton = new List<Node2D>();
+	private readonly List<Node2D> _bodiesOnSpikes = new List<Node2D>();
 
 	public override void _Ready()
 	{
@@ -60,7 +60,7 @@ public partial class Spikes : Area2D
 			_sprite.Play("default");
 			// Runs every physics frame while Opening, so bodies that enter mid-opening are also
 			// killed.
-			KillBodiesOnButton();
+			KillBodiesOnSpikes();
 			break;
 		case State.Closing:
 			_sprite.PlayBackwards("default");
@@ -68,9 +68,9 @@ public partial class Spikes : Area2D
 		}
 	}
 
-	private void KillBodiesOnButton()
+	private void KillBodiesOnSpikes()
 	{
-		foreach (Node2D item in _bodiesOnButton)
+		foreach (Node2D item in _bodiesOnSpikes)
 		{
 			switch (item)
 			{
@@ -91,12 +91,12 @@ public partial class Spikes : Area2D
 
 	private void _OnEntered(Node2D body)
 	{
-		_bodiesOnButton.Add(body);
+		_bodiesOnSpikes.Add(body);
 	}
 
 	private void _OnExited(Node2D body)
 	{
-		_bodiesOnButton.Remove(body);
+		_bodiesOnSpikes.Remove(body);
 	}
 
 	/// <summary>

@@ -52,17 +52,17 @@ public partial class Watcher : Node2D
 					_isLitUp = false;
 					((AudioStreamPlayer2D)FindChild("SighPlayer2D")).Play();
 
-					var pos = (_player.Position - Position).Normalized();
+					var direction = (_player.Position - Position).Normalized();
 					// Player and eye on the same spot give a zero direction, so it falls back to
 					// straight up.
-					if (pos.IsZeroApprox())
+					if (direction.IsZeroApprox())
 					{
-						pos = new(0f, -1f);
+						direction = new(0f, -1f);
 					}
 
 					// Reappears on the same side as before, 1.5 times HalfScreenSize from the
 					// player.
-					Position = _player.Position + pos * Constants.HalfScreenSize * 1.5f;
+					Position = _player.Position + direction * Constants.HalfScreenSize * 1.5f;
 
 					HideEye();
 					break;
@@ -93,8 +93,7 @@ public partial class Watcher : Node2D
 		switch (_state)
 		{
 			case State.Looking:
-				var dist = _player.Position - Position;
-				var dir = dist.Normalized();
+				var dir = (_player.Position - Position).Normalized();
 				// Eases the pupil toward the player; at 60 fps each frame covers about 2/60 of the
 				// remaining gap.
 				_dotSprite.Position = _dotSprite.Position.Lerp(dir * EyeDotDistance, EyeDotSpeed * (float)delta);
